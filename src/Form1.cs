@@ -68,7 +68,9 @@ namespace OpcUaClientApp
                     // passes never overlap.
                     this.Invoke(new Action(() =>
                     {
-                        opcRead(); // This is the long-running OPC read operation
+                        // A pass still queued when Disconnect is clicked finds the flag cleared.
+                        if (continueReading)
+                            opcRead(); // This is the long-running OPC read operation
                     }));
                     // Sleeping here, outside Invoke, leaves the UI thread free between passes so
                     // the form stays responsive. The pause is 50 ms after each pass finishes, not
@@ -89,7 +91,8 @@ namespace OpcUaClientApp
                 {
                     this.Invoke(new Action(() =>
                     {
-                        opcWrite();
+                        if (continueWriting)
+                            opcWrite();
                     }));
                     Thread.Sleep(50); // Add sleep in the background thread, outside of Invoke
                 }
@@ -123,6 +126,9 @@ namespace OpcUaClientApp
                 // of appending to it.
                 dtb_opcVarTable.Rows.Clear();
                 dtb_opcVarTable.Columns.Clear();
+                // Under Mono the grid fails to add a column while it sizes columns to all cells, so
+                // the designer's Fill mode is restored until the columns are back.
+                dtb_opcVarTable.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
                 dtb_opcVarTable.Columns.Add("Archive", "Archive");
                 dtb_opcVarTable.Columns.Add("symbol", "Symbol");
                 dtb_opcVarTable.Columns.Add("datatype", "Data Type");
@@ -748,8 +754,8 @@ namespace OpcUaClientApp
                 OPCReadUpdater = null;
             }
 
-            // Disconnect is called straight after Interrupt without waiting, so a pass that is
-            // already queued through Invoke can still run once.
+            // Disconnect is called straight after Interrupt without waiting. A pass that is already
+            // queued through Invoke still runs, but it finds the flag cleared and does nothing.
             clientRead.Disconnect();
 
             continueWriting = false; // Set the flag to false to stop the background thread
