@@ -76,6 +76,9 @@ namespace OpcUaClientApp.Tests
                     // A node that the server lacks leaves its cell as it was.
                     Assert.Equal("", Ui.Value(form, "Missing"));
                     Assert.Equal(Color.LightGreen, Ui.Get<Button>(form, "btn_opcRead").BackColor);
+                    // Connect on every pass keeps the one connection of each client.
+                    Ui.Pump(500);
+                    Assert.Equal(2, Connections());
                 }
                 finally
                 {
