@@ -61,115 +61,79 @@ namespace OpcUaClientApp.Tests
         [Fact]
         public void Job3_ConnectReadsEveryTagIntoTheValueColumn()
         {
-            using (new Plc())
+            WithWorkbookAndPlc(form =>
             {
-                var form = Ui.Show();
-                try
-                {
-                    Ui.PickWorkbook(form);
-                    Ui.Click(form, "btn_opcRead");
-                    Assert.True(Ui.WaitFor(() => Ui.Value(form, "Start") != ""));
-                    Assert.Equal("00:01:30.061", Ui.Value(form, "Uptime"));
-                    Assert.Equal("01:00:00.000", Ui.Value(form, "Start"));
-                    Assert.Equal("123456", Ui.Value(form, "Total"));
-                    Assert.Equal("Line1", Ui.Value(form, "Name"));
-                    // A node that the server lacks leaves its cell as it was.
-                    Assert.Equal("", Ui.Value(form, "Missing"));
-                    Assert.Equal(Color.LightGreen, Ui.Get<Button>(form, "btn_opcRead").BackColor);
-                    // Connect on every pass keeps the one connection of each client.
-                    Ui.Pump(500);
-                    Assert.Equal(2, Connections());
-                }
-                finally
-                {
-                    form.Close();
-                }
-            }
+                Ui.Click(form, "btn_opcRead");
+                Assert.True(Ui.WaitFor(() => Ui.Value(form, "Start") != ""));
+                Assert.Equal("00:01:30.061", Ui.Value(form, "Uptime"));
+                Assert.Equal("01:00:00.000", Ui.Value(form, "Start"));
+                Assert.Equal("123456", Ui.Value(form, "Total"));
+                Assert.Equal("Line1", Ui.Value(form, "Name"));
+                // A node that the server lacks leaves its cell as it was.
+                Assert.Equal("", Ui.Value(form, "Missing"));
+                Assert.Equal(Color.LightGreen, Ui.Get<Button>(form, "btn_opcRead").BackColor);
+                // Connect on every pass keeps the one connection of each client.
+                Ui.Pump(500);
+                Assert.Equal(2, Connections());
+            });
         }
 
         [Fact]
         public void Job4_ConnectWritesTheOperatorValuesOfEnabledRows()
         {
-            using (new Plc())
+            WithWorkbookAndPlc(form =>
             {
-                var form = Ui.Show();
-                try
-                {
-                    Ui.PickWorkbook(form);
-                    Ui.Click(form, "btn_opcRead");
-                    Assert.True(Ui.WaitFor(() => Ui.Value(form, "Speed") == "1500" && Ui.Value(form, "Run") == "True"
-                        && Ui.Value(form, "Temperature") == "21.5" && Ui.Value(form, "Cycle") == "00:00:05.000"
-                        && Ui.Value(form, "Stop") == "02:00:00.000"));
-                    Assert.Equal("7", Ui.Value(form, "Level")); // 300 is no BYTE
-                    Assert.Equal("123456", Ui.Value(form, "Total")); // no operator value
-                    Assert.Equal("Line1", Ui.Value(form, "Name")); // Write Enable 0
+                Ui.Click(form, "btn_opcRead");
+                Assert.True(Ui.WaitFor(() => Ui.Value(form, "Speed") == "1500" && Ui.Value(form, "Run") == "True"
+                    && Ui.Value(form, "Temperature") == "21.5" && Ui.Value(form, "Cycle") == "00:00:05.000"
+                    && Ui.Value(form, "Stop") == "02:00:00.000"));
+                Assert.Equal("7", Ui.Value(form, "Level")); // 300 is no BYTE
+                Assert.Equal("123456", Ui.Value(form, "Total")); // no operator value
+                Assert.Equal("Line1", Ui.Value(form, "Name")); // Write Enable 0
 
-                    // An operator's edit is written on the next pass.
-                    Ui.SetOperatorValue(form, "Speed", "-12");
-                    Assert.True(Ui.WaitFor(() => Ui.Value(form, "Speed") == "-12"));
-                }
-                finally
-                {
-                    form.Close();
-                }
-            }
+                // An operator's edit is written on the next pass.
+                Ui.SetOperatorValue(form, "Speed", "-12");
+                Assert.True(Ui.WaitFor(() => Ui.Value(form, "Speed") == "-12"));
+            });
         }
 
         [Fact]
         public void Job6_DisconnectAndClosingStopBothLoops()
         {
-            using (new Plc())
+            WithWorkbookAndPlc(form =>
             {
-                var form = Ui.Show();
-                try
-                {
-                    Ui.PickWorkbook(form);
-                    Ui.Click(form, "btn_opcRead");
-                    Assert.True(Ui.WaitFor(() => Ui.Value(form, "Speed") == "1500"));
+                Ui.Click(form, "btn_opcRead");
+                Assert.True(Ui.WaitFor(() => Ui.Value(form, "Speed") == "1500"));
 
-                    Ui.Click(form, "btn_disconnect");
-                    Assert.Equal(Color.LightGray, Ui.Get<Button>(form, "btn_opcRead").BackColor);
-                    Assert.True(Ui.WaitFor(() => Connections() == 0));
-                    Ui.SetOperatorValue(form, "Speed", "2000");
-                    Ui.Pump(1000);
-                    Assert.Equal("1500", Ui.Value(form, "Speed"));
-                    form.opcRead(); // the PLC still holds what was written before Disconnect
-                    Assert.Equal("1500", Ui.Value(form, "Speed"));
+                Ui.Click(form, "btn_disconnect");
+                Assert.Equal(Color.LightGray, Ui.Get<Button>(form, "btn_opcRead").BackColor);
+                Assert.True(Ui.WaitFor(() => Connections() == 0));
+                Ui.SetOperatorValue(form, "Speed", "2000");
+                Ui.Pump(1000);
+                Assert.Equal("1500", Ui.Value(form, "Speed"));
+                form.opcRead(); // the PLC still holds what was written before Disconnect
+                Assert.Equal("1500", Ui.Value(form, "Speed"));
 
-                    Ui.Click(form, "btn_opcRead");
-                    Assert.True(Ui.WaitFor(() => Ui.Value(form, "Speed") == "2000"));
-                    var loops = new[] { form.OPCReadUpdater, form.OPCWriteUpdater };
-                    form.Close();
-                    Assert.True(Ui.WaitFor(() => loops.All(loop => !loop.IsAlive) && Connections() == 0));
-                }
-                finally
-                {
-                    form.Close();
-                }
-            }
+                Ui.Click(form, "btn_opcRead");
+                Assert.True(Ui.WaitFor(() => Ui.Value(form, "Speed") == "2000"));
+                var loops = new[] { form.OPCReadUpdater, form.OPCWriteUpdater };
+                form.Close();
+                Assert.True(Ui.WaitFor(() => loops.All(loop => !loop.IsAlive) && Connections() == 0));
+            });
         }
 
         [Fact]
         public void Job5_ReadPassArchivesRowsMarkedForItIntoTheirTypesTable()
         {
             CreateDatabase();
-            using (new Plc())
+            WithWorkbookAndPlc(form =>
             {
-                var form = Ui.Show();
-                try
-                {
-                    Ui.PickWorkbook(form);
-                    form.opcRead();
-                    Assert.Equal(new[] { "Run|False" }, Rows("bool_bit"));
-                    Assert.Equal(new[] { "Speed|42" }, Rows("UDINT_BIGINT"));
-                    Assert.Equal(new[] { "Temperature|20.5" }, Rows("LREAL_FLOAT53"));
-                    Assert.Equal(new[] { "Name|Line1" }, Rows("Data"));
-                }
-                finally
-                {
-                    form.Close();
-                }
-            }
+                form.opcRead();
+                Assert.Equal(new[] { "Run|False" }, Rows("bool_bit"));
+                Assert.Equal(new[] { "Speed|42" }, Rows("UDINT_BIGINT"));
+                Assert.Equal(new[] { "Temperature|20.5" }, Rows("LREAL_FLOAT53"));
+                Assert.Equal(new[] { "Name|Line1" }, Rows("Data"));
+            });
         }
 
         [Fact]
@@ -183,6 +147,24 @@ namespace OpcUaClientApp.Tests
             }
             Assert.Empty(Rows("Data"));
             Assert.Single(Rows("bool_bit"));
+        }
+
+        // Runs a test on the shown form with the example workbook picked and the PLC stand-in serving its tags.
+        static void WithWorkbookAndPlc(Action<Form1> test)
+        {
+            using (new Plc())
+            {
+                var form = Ui.Show();
+                try
+                {
+                    Ui.PickWorkbook(form);
+                    test(form);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
         }
 
         static int Connections() => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
