@@ -197,7 +197,7 @@ namespace Opc.UaFx.Client
         {
             connection.Close();
             connection = null;
-            channelId = tokenId = 0;
+            channelId = tokenId = sequenceNumber = 0; // a new channel starts its sequence numbers anew
             authenticationToken = new byte[] { 0, 0 };
         }
 
