@@ -70,7 +70,19 @@ namespace OpcUaClientApp
                     {
                         // A pass still queued when Disconnect is clicked finds the flag cleared.
                         if (continueReading)
-                            opcRead(); // This is the long-running OPC read operation
+                        {
+                            try
+                            {
+                                opcRead(); // This is the long-running OPC read operation
+                            }
+                            catch (Exception ex)
+                            {
+                                // A failed pass, such as one with the server unreachable, is logged
+                                // and the next pass tries again.
+                                btn_opcRead.BackColor = Color.LightGray;
+                                Console.WriteLine($"Error reading from OPC server: {ex.Message}");
+                            }
+                        }
                     }));
                     // Sleeping here, outside Invoke, leaves the UI thread free between passes so
                     // the form stays responsive. The pause is 50 ms after each pass finishes, not
@@ -92,7 +104,16 @@ namespace OpcUaClientApp
                     this.Invoke(new Action(() =>
                     {
                         if (continueWriting)
-                            opcWrite();
+                        {
+                            try
+                            {
+                                opcWrite();
+                            }
+                            catch (Exception ex)
+                            {
+                                Console.WriteLine($"Error writing to OPC server: {ex.Message}");
+                            }
+                        }
                     }));
                     Thread.Sleep(50); // Add sleep in the background thread, outside of Invoke
                 }

@@ -63,7 +63,13 @@ namespace OpcUaClientApp.Tests
         {
             WithWorkbookAndPlc(form =>
             {
+                // A server that can't be reached fails each pass without ending the program, and the
+                // passes go on once the address is right.
+                Ui.Get<TextBox>(form, "txb_opcServerUrl").Text = "localhost:4841";
                 Ui.Click(form, "btn_opcRead");
+                Ui.Pump(500);
+                Assert.Equal("", Ui.Value(form, "Start"));
+                Ui.Get<TextBox>(form, "txb_opcServerUrl").Text = "localhost:4840";
                 Assert.True(Ui.WaitFor(() => Ui.Value(form, "Start") != ""));
                 Assert.Equal("00:01:30.061", Ui.Value(form, "Uptime"));
                 Assert.Equal("01:00:00.000", Ui.Value(form, "Start"));
