@@ -292,9 +292,8 @@ namespace OpcUaClientApp
                     var ele5 = dr.Cells[5].Value;
                     var ressele5 = ele5.ToString().Trim();
                     // Write Enable must hold integer text, and any non-zero value enables writing.
-                    // Empty or non-numeric text makes int.Parse throw a FormatException out of
-                    // opcWrite.
-                    int intele5 = int.Parse(ressele5);
+                    // Empty or non-numeric text leaves the row disabled.
+                    int.TryParse(ressele5, out int intele5);
                     // While a row stays enabled, its operator value is written again on every
                     // pass, about every 50 ms, not just once per edit.
                     if (dr.Cells[4].Value != null && intele5 != 0 )
