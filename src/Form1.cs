@@ -224,18 +224,11 @@ namespace OpcUaClientApp
 
                         else if (datatype == "TIME_OF_DAY")
                         {
-                            // Convert hex value to proper format
-                            string hexValue = value.ToString().Trim();
+                            // TIME_OF_DAY comes back as the milliseconds since midnight, the plain
+                            // count that opcWrite sends.
+                            string millisecondsText = value.ToString().Trim();
 
-                            // Reverse hex string to handle little endian format
-                            string reversedHex = string.Concat(hexValue
-                                .Select((c, i) => new { c, i })
-                                .GroupBy(x => x.i / 2)
-                                .Select(g => new string(g.Select(x => x.c).ToArray()))
-                                .Reverse());
-
-                            // Convert reversed hex to milliseconds
-                            if (int.TryParse(reversedHex, System.Globalization.NumberStyles.HexNumber, null, out int milliseconds1))
+                            if (int.TryParse(millisecondsText, out int milliseconds1))
                             {
                                 TimeSpan timeSpan = TimeSpan.FromMilliseconds(milliseconds1);
                                 string timeString = timeSpan.ToString(@"hh\:mm\:ss\.fff");
@@ -243,7 +236,7 @@ namespace OpcUaClientApp
                             }
                             else
                             {
-                                Console.WriteLine("Failed to parse TIME_OF_DAY value from Hex.");
+                                Console.WriteLine("Failed to parse TIME_OF_DAY value.");
                                 dr.Cells[3].Value = "Invalid Time";
                             }
                         }

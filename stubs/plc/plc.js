@@ -2,7 +2,7 @@
 // command line and keeps what is written to them, so that the client can be run without a real PLC.
 //   node plc.js PORT NAMESPACE NAME:TYPE[=VALUE] ...
 // Each tag is served as ns=NAMESPACE;s=NAME with the OPC UA type that the client writes for its Data Type.
-// TIME and TIME_OF_DAY hold milliseconds; TIME_OF_DAY is read as a 4-byte little-endian ByteString.
+// TIME and TIME_OF_DAY hold milliseconds.
 import { OPCUAServer } from "node-opcua-server";
 import { StatusCodes } from "node-opcua-status-code";
 import { DataType, Variant } from "node-opcua-variant";
@@ -25,12 +25,6 @@ function parse(type, text = "") {
     return Number(text);
 }
 
-function littleEndian(milliseconds) {
-    const bytes = Buffer.alloc(4);
-    bytes.writeUInt32LE(milliseconds);
-    return bytes;
-}
-
 const [port, namespaceIndex, ...tags] = process.argv.slice(2);
 const server = new OPCUAServer({ port: Number(port), allowAnonymous: true });
 await server.initialize();
@@ -48,14 +42,12 @@ for (const tag of tags) {
         componentOf: plc,
         browseName: name,
         nodeId: "s=" + name,
-        dataType: type === "TIME_OF_DAY" ? "BaseDataType" : types[type],
+        dataType: types[type],
         minimumSamplingInterval: 100,
         accessLevel: "CurrentRead | CurrentWrite",
         userAccessLevel: "CurrentRead | CurrentWrite",
         value: {
-            get: () => type === "TIME_OF_DAY"
-                ? new Variant({ dataType: DataType.ByteString, value: littleEndian(value) })
-                : new Variant({ dataType, value }),
+            get: () => new Variant({ dataType, value }),
             set: (variant) => {
                 if (variant.dataType !== dataType) return StatusCodes.BadTypeMismatch;
                 value = variant.value;
