@@ -130,13 +130,15 @@ namespace OpcUaClientApp
             openFileDialog1.Filter = "Excel Workbook|*.xlsx|Excel 97-2003 Workbook|*.xls";
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
+                DataSet result;
                 // FileShare.ReadWrite lets the workbook be read while another program still has it
-                // open for editing.
-                FileStream stream = File.Open(openFileDialog1.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                // open for editing. The reader and the file are closed on every path.
+                using (FileStream stream = File.Open(openFileDialog1.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 //ExcelDataReader work
-                ExcelDataReader.IExcelDataReader excelReader = ExcelDataReader.ExcelReaderFactory.CreateReader(stream);
-                DataSet result = excelReader.AsDataSet();
-                stream.Close();
+                using (ExcelDataReader.IExcelDataReader excelReader = ExcelDataReader.ExcelReaderFactory.CreateReader(stream))
+                {
+                    result = excelReader.AsDataSet();
+                }
 
                 //Setting priperty of the form
                 txb_opcServerUrl.Text = result.Tables[0].Rows[0].ItemArray[1].ToString() + ":" + result.Tables[0].Rows[1].ItemArray[1].ToString();
