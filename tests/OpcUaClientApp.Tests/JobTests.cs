@@ -89,7 +89,7 @@ namespace OpcUaClientApp.Tests
         {
             WithWorkbookAndPlc(form =>
             {
-                Ui.Grid(form).Rows[2].Cells[5].Value = ""; // Level's Write Enable cleared: the rows after it are still written
+                Ui.Row(form, "Level").Cells[5].Value = ""; // Level's Write Enable cleared: the rows after it are still written
                 Ui.Click(form, "btn_opcRead");
                 Assert.True(Ui.WaitFor(() => Ui.Value(form, "Speed") == "1500" && Ui.Value(form, "Run") == "True"
                     && Ui.Value(form, "Temperature") == "21.5" && Ui.Value(form, "Cycle") == "00:00:05.000"

@@ -26,7 +26,7 @@ namespace OpcUaClientApp.Tests
 
         public static DataGridView Grid(Form form) => Get<DataGridView>(form, "dtb_opcVarTable");
 
-        static DataGridViewRow Row(Form form, string symbol) =>
+        public static DataGridViewRow Row(Form form, string symbol) =>
             Grid(form).Rows.Cast<DataGridViewRow>().First(r => Convert.ToString(r.Cells[1].Value) == symbol);
 
         public static string Value(Form form, string symbol) => Convert.ToString(Row(form, symbol).Cells[3].Value);
