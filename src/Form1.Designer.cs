@@ -27,7 +27,7 @@ namespace OpcUaClientApp
             this.btn_xlsxSelect = new System.Windows.Forms.Button();
             this.label6 = new System.Windows.Forms.Label();
             this.btn_disconnect = new System.Windows.Forms.Button();
-            this.user_name = new System.Windows.Forms.TextBox();
+            this.txb_address = new System.Windows.Forms.TextBox();
             this.label1 = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.dtb_opcVarTable)).BeginInit();
             this.SuspendLayout();
@@ -140,13 +140,13 @@ namespace OpcUaClientApp
             this.btn_disconnect.UseVisualStyleBackColor = true;
             this.btn_disconnect.Click += new System.EventHandler(this.btn_disconnect_Click);
             // 
-            // user_name
+            // txb_address
             // 
-            this.user_name.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.user_name.Location = new System.Drawing.Point(515, 16);
-            this.user_name.Name = "user_name";
-            this.user_name.Size = new System.Drawing.Size(74, 23);
-            this.user_name.TabIndex = 21;
+            this.txb_address.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.txb_address.Location = new System.Drawing.Point(515, 16);
+            this.txb_address.Name = "txb_address";
+            this.txb_address.Size = new System.Drawing.Size(74, 23);
+            this.txb_address.TabIndex = 21;
             // 
             // label1
             // 
@@ -164,7 +164,7 @@ namespace OpcUaClientApp
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(818, 670);
             this.Controls.Add(this.label1);
-            this.Controls.Add(this.user_name);
+            this.Controls.Add(this.txb_address);
             this.Controls.Add(this.btn_disconnect);
             this.Controls.Add(this.btn_xlsxSelect);
             this.Controls.Add(this.txb_namespace);
@@ -196,7 +196,7 @@ namespace OpcUaClientApp
         private System.Windows.Forms.Button btn_xlsxSelect;
         private System.Windows.Forms.Label label6;
         private System.Windows.Forms.Button btn_disconnect;
-        private System.Windows.Forms.TextBox user_name;
+        private System.Windows.Forms.TextBox txb_address;
         private System.Windows.Forms.Label label1;
     }
 }

@@ -143,7 +143,7 @@ namespace OpcUaClientApp
                 //Setting priperty of the form
                 txb_opcServerUrl.Text = result.Tables[0].Rows[0].ItemArray[1].ToString() + ":" + result.Tables[0].Rows[1].ItemArray[1].ToString();
                 txb_namespace.Text = result.Tables[0].Rows[2].ItemArray[1].ToString();
-                user_name.Text = result.Tables[0].Rows[3].ItemArray[1].ToString();
+                txb_address.Text = result.Tables[0].Rows[3].ItemArray[1].ToString();
 
                 // Clearing rows and columns first lets a second workbook replace the grid instead
                 // of appending to it.
@@ -206,7 +206,7 @@ namespace OpcUaClientApp
                     // The node id is built with no separator between prefix and symbol. Namespace
                     // "3", prefix "Main." and symbol "Speed" give "ns=3;s=Main.Speed", so any dot
                     // has to be part of the prefix text.
-                    string variableName = "ns=" + txb_namespace.Text + ";s=" + user_name.Text + dr.Cells[1].Value.ToString();
+                    string variableName = "ns=" + txb_namespace.Text + ";s=" + txb_address.Text + dr.Cells[1].Value.ToString();
                     OpcValue value = clientRead.ReadNode(variableName);
 
                     // When the server returns nothing, the Value cell keeps whatever it showed
@@ -283,7 +283,7 @@ namespace OpcUaClientApp
             {
                 if (dr.Cells[1].Value != null)
                 {
-                    var variablewrite = "ns=" + txb_namespace.Text + ";s=" + user_name.Text + dr.Cells[1].Value.ToString();
+                    var variablewrite = "ns=" + txb_namespace.Text + ";s=" + txb_address.Text + dr.Cells[1].Value.ToString();
                     var ele5 = dr.Cells[5].Value;
                     var ressele5 = ele5.ToString().Trim();
                     // Write Enable must hold integer text, and any non-zero value enables writing.

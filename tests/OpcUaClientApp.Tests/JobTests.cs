@@ -40,7 +40,7 @@ namespace OpcUaClientApp.Tests
                 Ui.PickWorkbook(form);
                 Assert.Equal("localhost:4840", Ui.Get<TextBox>(form, "txb_opcServerUrl").Text);
                 Assert.Equal("4", Ui.Get<TextBox>(form, "txb_namespace").Text);
-                Assert.Equal("MAIN.", Ui.Get<TextBox>(form, "user_name").Text);
+                Assert.Equal("MAIN.", Ui.Get<TextBox>(form, "txb_address").Text);
                 var grid = Ui.Grid(form);
                 Assert.Equal(new[] { "Archive", "Symbol", "Data Type", "Value", "Operator Value", "Write Enable" },
                     grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText));
