@@ -230,9 +230,9 @@ namespace OpcUaClientApp
                             // count that opcWrite sends.
                             string millisecondsText = value.ToString().Trim();
 
-                            if (int.TryParse(millisecondsText, out int milliseconds1))
+                            if (int.TryParse(millisecondsText, out int millisecondsSinceMidnight))
                             {
-                                TimeSpan timeSpan = TimeSpan.FromMilliseconds(milliseconds1);
+                                TimeSpan timeSpan = TimeSpan.FromMilliseconds(millisecondsSinceMidnight);
                                 string timeString = timeSpan.ToString(@"hh\:mm\:ss\.fff");
                                 dr.Cells[3].Value = timeString;
                             }
@@ -253,13 +253,13 @@ namespace OpcUaClientApp
                     // archived.
                     string archive = dr.Cells[0].Value.ToString();
                     string symbol = dr.Cells[1].Value.ToString();
-                    string datatypee = dr.Cells[2].Value.ToString();
+                    string tagDatatype = dr.Cells[2].Value.ToString();
                     string tagvalue = dr.Cells[3].Value.ToString();
                     // An archived tag inserts one row on every read pass, roughly every 50 ms plus
                     // the pass time, whether or not its value changed.
                     if (archive == "1")
                     {
-                        insert_table(archive, symbol, datatypee, tagvalue);
+                        insert_table(archive, symbol, tagDatatype, tagvalue);
                     }
                 }
             }
@@ -284,26 +284,24 @@ namespace OpcUaClientApp
                 if (dr.Cells[1].Value != null)
                 {
                     var variablewrite = "ns=" + txb_namespace.Text + ";s=" + txb_address.Text + dr.Cells[1].Value.ToString();
-                    var ele5 = dr.Cells[5].Value;
-                    var ressele5 = ele5.ToString().Trim();
+                    string writeEnableText = dr.Cells[5].Value.ToString().Trim();
                     // Write Enable must hold integer text, and any non-zero value enables writing.
                     // Empty or non-numeric text leaves the row disabled.
-                    int.TryParse(ressele5, out int intele5);
+                    int.TryParse(writeEnableText, out int writeEnable);
                     // While a row stays enabled, its operator value is written again on every
                     // pass, about every 50 ms, not just once per edit.
-                    if (dr.Cells[4].Value != null && intele5 != 0 )
+                    if (dr.Cells[4].Value != null && writeEnable != 0)
                     {
                         var valueToSet = dr.Cells[4].Value;
                         // Remove leading and trailing spaces
                         string cleanedValue = valueToSet.ToString().Trim();
 
-                        var ele2 = dr.Cells[2].Value;
-                        var resse2 = ele2.ToString().Trim();
+                        string datatype = dr.Cells[2].Value.ToString().Trim();
                         // The branch is chosen by an exact, case-sensitive match on the Data Type
                         // text, and a value is written only if it parses into that .NET type.
                         // Out-of-range or badly formed input, such as 300 for BYTE, matches no
                         // branch and writes nothing.
-                        if (cleanedValue.Length > 0 && resse2 == "BOOL" && bool.TryParse(cleanedValue, out bool boolValue))
+                        if (cleanedValue.Length > 0 && datatype == "BOOL" && bool.TryParse(cleanedValue, out bool boolValue))
                         {
                             boolValue = bool.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -321,7 +319,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "BYTE" && byte.TryParse(cleanedValue, out byte byteValue))
+                        else if (cleanedValue.Length > 0 && datatype == "BYTE" && byte.TryParse(cleanedValue, out byte byteValue))
                         {
                             byteValue = byte.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -339,7 +337,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "SINT" && sbyte.TryParse(cleanedValue, out sbyte sByteValue))
+                        else if (cleanedValue.Length > 0 && datatype == "SINT" && sbyte.TryParse(cleanedValue, out sbyte sByteValue))
                         {
                             sByteValue = sbyte.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -357,7 +355,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "USINT" && byte.TryParse(cleanedValue, out byte uByteValue))
+                        else if (cleanedValue.Length > 0 && datatype == "USINT" && byte.TryParse(cleanedValue, out byte uByteValue))
                         {
                             uByteValue = byte.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -375,7 +373,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "INT" && short.TryParse(cleanedValue, out short intValue))
+                        else if (cleanedValue.Length > 0 && datatype == "INT" && short.TryParse(cleanedValue, out short intValue))
                         {
                             intValue = short.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -393,7 +391,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "UINT" && ushort.TryParse(cleanedValue, out ushort uIntValue))
+                        else if (cleanedValue.Length > 0 && datatype == "UINT" && ushort.TryParse(cleanedValue, out ushort uIntValue))
                         {
                             uIntValue = ushort.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -411,7 +409,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "WORD" && ushort.TryParse(cleanedValue, out ushort wordValue))
+                        else if (cleanedValue.Length > 0 && datatype == "WORD" && ushort.TryParse(cleanedValue, out ushort wordValue))
                         {
                             wordValue = ushort.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -429,7 +427,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "DINT" && int.TryParse(cleanedValue, out int dIntValue))
+                        else if (cleanedValue.Length > 0 && datatype == "DINT" && int.TryParse(cleanedValue, out int dIntValue))
                         {
                             dIntValue = int.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -447,7 +445,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "DWORD" && uint.TryParse(cleanedValue, out uint dWordValue))
+                        else if (cleanedValue.Length > 0 && datatype == "DWORD" && uint.TryParse(cleanedValue, out uint dWordValue))
                         {
                             dWordValue = uint.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -465,7 +463,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "UDINT" && uint.TryParse(cleanedValue, out uint uDintValue))
+                        else if (cleanedValue.Length > 0 && datatype == "UDINT" && uint.TryParse(cleanedValue, out uint uDintValue))
                         {
                             uDintValue = uint.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -483,7 +481,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "REAL" && float.TryParse(cleanedValue, out float floatValue))
+                        else if (cleanedValue.Length > 0 && datatype == "REAL" && float.TryParse(cleanedValue, out float floatValue))
                         {
                             floatValue = float.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -501,7 +499,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "LREAL" && double.TryParse(cleanedValue, out double doubleValue))
+                        else if (cleanedValue.Length > 0 && datatype == "LREAL" && double.TryParse(cleanedValue, out double doubleValue))
                         {
                             doubleValue = double.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
@@ -519,7 +517,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "TIME" && TimeSpan.TryParse(cleanedValue, out TimeSpan timeSpan))
+                        else if (cleanedValue.Length > 0 && datatype == "TIME" && TimeSpan.TryParse(cleanedValue, out TimeSpan timeSpan))
                         {
                             // Convert TimeSpan to milliseconds
                             uint milliseconds = (uint)timeSpan.TotalMilliseconds;
@@ -537,12 +535,12 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "TIME_OF_DAY" && TimeSpan.TryParse(cleanedValue, out TimeSpan timeSpan1))
+                        else if (cleanedValue.Length > 0 && datatype == "TIME_OF_DAY" && TimeSpan.TryParse(cleanedValue, out TimeSpan timeOfDay))
                         {
 
                             // Here the milliseconds are rounded, not truncated as in the TIME
                             // branch.
-                            uint milliseconds = Convert.ToUInt32(timeSpan1.TotalMilliseconds);
+                            uint milliseconds = Convert.ToUInt32(timeOfDay.TotalMilliseconds);
 
                             // With X8, 3600000 becomes "0036EE80". The reversed form "80EE3600" is
                             // only used in the log message.
@@ -569,7 +567,7 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing TIME_OF_DAY to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "DATE" && DateTime.TryParse(cleanedValue, out DateTime dateTime))
+                        else if (cleanedValue.Length > 0 && datatype == "DATE" && DateTime.TryParse(cleanedValue, out DateTime dateTime))
                         {
                             try
                             {
@@ -582,12 +580,12 @@ namespace OpcUaClientApp
                                 Console.WriteLine($"Error writing to OPC server: {ex.Message}");
                             }
                         }
-                        else if (cleanedValue.Length > 0 && resse2 == "DATE_AND_TIME" && DateTime.TryParse(cleanedValue, out DateTime dateTime1))
+                        else if (cleanedValue.Length > 0 && datatype == "DATE_AND_TIME" && DateTime.TryParse(cleanedValue, out DateTime dateAndTime))
                         {
                             try
                             {
                                 // Write to OPC server
-                                clientWrite.WriteNode(variablewrite, dateTime1);
+                                clientWrite.WriteNode(variablewrite, dateAndTime);
                                 Console.WriteLine("Write operation successful.");
                             }
                             catch (Exception ex)
@@ -596,7 +594,7 @@ namespace OpcUaClientApp
                             }
                         }
 
-                        else if (cleanedValue.Length > 0 && resse2 == "STRING")
+                        else if (cleanedValue.Length > 0 && datatype == "STRING")
                         {
                             var stringValue = cleanedValue;
                             if (valueToSet is DBNull || valueToSet == null)
