@@ -303,7 +303,6 @@ namespace OpcUaClientApp
                         // branch and writes nothing.
                         if (cleanedValue.Length > 0 && datatype == "BOOL" && bool.TryParse(cleanedValue, out bool boolValue))
                         {
-                            boolValue = bool.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -321,7 +320,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "BYTE" && byte.TryParse(cleanedValue, out byte byteValue))
                         {
-                            byteValue = byte.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -339,7 +337,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "SINT" && sbyte.TryParse(cleanedValue, out sbyte sByteValue))
                         {
-                            sByteValue = sbyte.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -357,7 +354,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "USINT" && byte.TryParse(cleanedValue, out byte uByteValue))
                         {
-                            uByteValue = byte.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -375,7 +371,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "INT" && short.TryParse(cleanedValue, out short intValue))
                         {
-                            intValue = short.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -393,7 +388,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "UINT" && ushort.TryParse(cleanedValue, out ushort uIntValue))
                         {
-                            uIntValue = ushort.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -411,7 +405,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "WORD" && ushort.TryParse(cleanedValue, out ushort wordValue))
                         {
-                            wordValue = ushort.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -429,7 +422,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "DINT" && int.TryParse(cleanedValue, out int dIntValue))
                         {
-                            dIntValue = int.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -447,7 +439,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "DWORD" && uint.TryParse(cleanedValue, out uint dWordValue))
                         {
-                            dWordValue = uint.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -465,7 +456,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "UDINT" && uint.TryParse(cleanedValue, out uint uDintValue))
                         {
-                            uDintValue = uint.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -483,7 +473,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "REAL" && float.TryParse(cleanedValue, out float floatValue))
                         {
-                            floatValue = float.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -501,7 +490,6 @@ namespace OpcUaClientApp
                         }
                         else if (cleanedValue.Length > 0 && datatype == "LREAL" && double.TryParse(cleanedValue, out double doubleValue))
                         {
-                            doubleValue = double.Parse(cleanedValue);
                             if (valueToSet is DBNull || valueToSet == null)
                             {
                                 // No updated value to write, skip this iteration
@@ -550,14 +538,10 @@ namespace OpcUaClientApp
                                                             .Select(i => hexValue.Substring(i * 2, 2))
                                                             .Reverse());
 
-                            // Parsing hexValue back gives the same number as milliseconds, so the
-                            // server receives the plain millisecond count.
-                            uint bigEndianValue = Convert.ToUInt32(hexValue, 16);
-
                             try
                             {
                                 // Write to OPC server
-                                var result = clientWrite.WriteNode(variablewrite, bigEndianValue);
+                                var result = clientWrite.WriteNode(variablewrite, milliseconds);
                                 Console.WriteLine($"{result}");
 
                                 Console.WriteLine($"Write operation successful. Sent {reversedHex} as little endian hex.");
