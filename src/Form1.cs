@@ -135,12 +135,12 @@ namespace OpcUaClientApp
                 // open for editing. The reader and the file are closed on every path.
                 using (FileStream stream = File.Open(openFileDialog1.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 //ExcelDataReader work
-                using (ExcelDataReader.IExcelDataReader excelReader = ExcelDataReader.ExcelReaderFactory.CreateReader(stream))
+                using (IExcelDataReader excelReader = ExcelReaderFactory.CreateReader(stream))
                 {
                     result = excelReader.AsDataSet();
                 }
 
-                //Setting priperty of the form
+                //Setting properties of the form
                 txb_opcServerUrl.Text = result.Tables[0].Rows[0].ItemArray[1].ToString() + ":" + result.Tables[0].Rows[1].ItemArray[1].ToString();
                 txb_namespace.Text = result.Tables[0].Rows[2].ItemArray[1].ToString();
                 txb_address.Text = result.Tables[0].Rows[3].ItemArray[1].ToString();
@@ -177,7 +177,7 @@ namespace OpcUaClientApp
                 {
                     // Reading ItemArray on a row in the Deleted state throws, so this check is
                     // required and not just a filter.
-                    if (dr.RowState.ToString() != "Deleted")
+                    if (dr.RowState != DataRowState.Deleted)
                     {
                         // ItemArray is copied by position, so the sheet columns must be in the
                         // grid order: Archive, Symbol, Data Type, Value, Operator Value, Write
@@ -631,7 +631,7 @@ namespace OpcUaClientApp
             }
         }
 
-        //this function is for writeing into actual DB
+        //this function is for writing into actual DB
         public void insert_table(string archive, string symbol, string datatype, string tagvalue)
         {
             //connection
