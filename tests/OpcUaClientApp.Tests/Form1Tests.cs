@@ -10,10 +10,10 @@ using Xunit;
 
 namespace OpcUaClientApp.Tests
 {
-    public class JobTests
+    public class Form1Tests
     {
         [Fact]
-        public void Job1_ProgramOpensTheMainWindow()
+        public void ProgramOpensTheMainWindow()
         {
             Form opened = null;
             var timer = new Timer { Interval = 100 };
@@ -32,7 +32,7 @@ namespace OpcUaClientApp.Tests
         }
 
         [Fact]
-        public void Job2_WorkbookFillsServerNamespacePrefixAndGrid()
+        public void WorkbookFillsServerNamespacePrefixAndGrid()
         {
             var form = Ui.Show();
             try
@@ -59,7 +59,7 @@ namespace OpcUaClientApp.Tests
         }
 
         [Fact]
-        public void Job3_ConnectReadsEveryTagIntoTheValueColumn()
+        public void ConnectReadsEveryTagIntoTheValueColumn()
         {
             WithWorkbookAndPlc(form =>
             {
@@ -85,7 +85,7 @@ namespace OpcUaClientApp.Tests
         }
 
         [Fact]
-        public void Job4_ConnectWritesTheOperatorValuesOfEnabledRows()
+        public void ConnectWritesTheOperatorValuesOfEnabledRows()
         {
             WithWorkbookAndPlc(form =>
             {
@@ -105,7 +105,7 @@ namespace OpcUaClientApp.Tests
         }
 
         [Fact]
-        public void Job6_DisconnectAndClosingStopBothLoops()
+        public void DisconnectAndClosingStopBothLoops()
         {
             WithWorkbookAndPlc(form =>
             {
@@ -130,7 +130,7 @@ namespace OpcUaClientApp.Tests
         }
 
         [Fact]
-        public void Job5_ReadPassArchivesRowsMarkedForItIntoTheirTypesTable()
+        public void ReadPassArchivesRowsMarkedForItIntoTheirTypesTable()
         {
             CreateDatabase();
             WithWorkbookAndPlc(form =>
@@ -144,7 +144,7 @@ namespace OpcUaClientApp.Tests
         }
 
         [Fact]
-        public void Job7_DeleteTableEmptiesData()
+        public void DeleteTableEmptiesData()
         {
             CreateDatabase();
             Execute("INSERT INTO Data (symbol, value) VALUES ('Name', 'Line1'); INSERT INTO bool_bit (symbol, value) VALUES ('Run', 1)");
